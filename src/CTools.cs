@@ -17,7 +17,7 @@ namespace Velnera {
         parsedStr.Add(str.Substring(Last, str.Length - Last));
       return parsedStr;
     }
-    public static Int32? IsInt(Double d) {
+    public static Int32? IsInt(this Double d) {
       Double Rounded = Math.Round(d);
       if (Math.Abs(d - Rounded) <= Double.Epsilon) {
         return (Int32)Rounded;
