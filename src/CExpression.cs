@@ -78,8 +78,8 @@ namespace Velnera
     private void VerifyBrackets()
     {
       Stack<char> stack = new Stack<char>();
-      // IsEmpty is true once any non-bracket character has followed the latest opening bracket; a
-      // closing bracket with nothing before it, as in "()", is rejected.
+      // IsEmpty is true once any character but a bracket or a space has followed the latest opening
+      // bracket; a closing bracket with nothing before it, as in "()" or "( )", is rejected.
       bool IsEmpty = false;
       for (int i = 0; i < m_Value.Length; i++)
       {
@@ -121,6 +121,8 @@ namespace Velnera
             if (!IsEmpty)
               throw new SyntaxException( Resources.ExInfo_EmptyBracketError, i );
             break;
+          case ' ':
+            break;
           default:
             IsEmpty = true;
             break;
@@ -134,11 +136,11 @@ namespace Velnera
     //проверяем знаки операций
     private void VerifyOperationSign()
     {
-      if (string.IsNullOrEmpty( m_Value ))
+      if (string.IsNullOrWhiteSpace( m_Value ))
         throw new SyntaxException( Resources.ExInfo_EmptyExpressionError );
 
       //выражение не должно начинаться с бинарного оператора операции
-      List<string> strs = CTools.Split( m_Value, new List<string>() { "(", "{", "[" } );
+      List<string> strs = CTools.Split( m_Value.Replace( " ", "" ), new List<string>() { "(", "{", "[" } );
       // Each piece after an opening bracket must not begin with a sign other than '+' or '-', so
       // "(*2)" and a leading "!" are rejected.
       strs.ForEach( s =>
@@ -163,12 +165,12 @@ namespace Velnera
               throw new SyntaxException( Resources.ExInfo_SignsOnSuccessionError, i );
           onesfarther = c;
         }
-        else
+        else if (c != ' ')
           onesfarther = '\0';
       }
 
       //выражение не должно завершаться операциями: + - * / ^ %,-эти ограничения накладываются программой
-      List<string> ss = CTools.Split( m_Value, new List<string>() { ")", "}", "]" } );
+      List<string> ss = CTools.Split( m_Value.Replace( " ", "" ), new List<string>() { ")", "}", "]" } );
       // Each piece before a closing bracket must not end with a binary sign; '!' and '%' may end
       // it.
       ss.ForEach( s =>
@@ -322,7 +324,8 @@ namespace Velnera
         if (m_Operands[ 0 ].Value == "+")
           m_Operands.RemoveAt( 0 );
         if (m_Operands[ 0 ].Value == "-")
-          if (m_Operands[ 1 ].OperandType == TypeOfOperand.Numer || m_Operands[ 1 ].OperandType == TypeOfOperand.Constant)
+          if ((m_Operands[ 1 ].OperandType == TypeOfOperand.Numer || m_Operands[ 1 ].OperandType == TypeOfOperand.Constant) &&
+              (m_Operands.Count < 3 || m_Operands[ 2 ].Value != "^"))
           {  //добавление операнда - к первому числу
             m_Operands[ 1 ].Value = "-" + m_Operands[ 1 ].Value;
             m_Operands.RemoveAt( 0 );
@@ -400,11 +403,11 @@ namespace Velnera
               //".., (-56.98)…" --> ".., (-56.98)…", замена на унарный операнд
               if (m_Operands[ i + 1 ].Value == "-")
               {
-                // The minus is folded into the number only if that number is not the last operand;
-                // otherwise a 0 is inserted so "(-x" is read as "(0-x".
+                // The minus is folded into the number only if that number is not the last operand
+                // and is not raised to a power; otherwise a 0 is inserted so "(-x" is read as "(0-x".
                 if (i + 2 < m_Operands.Count - 1 &&
                   (m_Operands[ i + 2 ].OperandType == TypeOfOperand.Numer ||
-                  m_Operands[ i + 2 ].OperandType == TypeOfOperand.Constant))
+                  m_Operands[ i + 2 ].OperandType == TypeOfOperand.Constant) && m_Operands[ i + 3 ].Value != "^")
                 {  //добавление операнда - к числу
                   m_Operands[ i + 2 ].Value = "-" + m_Operands[ i + 2 ].Value;
                   m_Operands.RemoveAt( i + 1 );
@@ -580,11 +583,11 @@ namespace Velnera
                   case "exp":
                     res = Math.Exp( val ); break;
                   case "lg":
-                    if (val < 0)
+                    if (val <= 0)
                       throw new NegativeNumberException( Resources.ExInfo_NegativeArgumentError + " " + usedOperands[ i ].Value );
                     res = Math.Log10( val ); break;
                   case "ln":
-                    if (val < 0)
+                    if (val <= 0)
                       throw new NegativeNumberException( Resources.ExInfo_NegativeArgumentError + " " + usedOperands[ i ].Value );
                     res = Math.Log( val, Math.E ); break;
                   case "int":
@@ -643,16 +646,14 @@ namespace Velnera
                 if (usedOperands[ i ].Value == "!")
                 {
                   // Factorial accepts only whole values; 5! gives 120, while 2.5! raises
-                  // MathException. The recursion returns 1 for any value up to 1, so 0! and
-                  // negative inputs both give 1.
+                  // MathException. The product is 1 for any value up to 1, so 0! and negative
+                  // inputs both give 1; it stops once it reaches infinity, from 171! up.
                   int? val = val1.IsInt();
                   if (val != null)
                   {
-                    Func<int, double> factorial = null;
-                    factorial = new Func<int, double>(
-                                                      x => x <= 1 ? 1 : x * factorial( x - 1 )
-                                                     );
-                    res = factorial( (int)val );
+                    res = 1;
+                    for (double x = 2; x <= val1 && !Double.IsInfinity( res ); x++)
+                      res *= x;
                     usedOperands.RemoveAt( i );
                     usedOperands[ i - 1 ].Value = RoundResult( res ).ToString( CultureInfo.InvariantCulture );
                   }

@@ -36,6 +36,8 @@ namespace Velnera.Tests {
     [InlineData("-(2+3)", -5)]
     [InlineData("(+3)", 3)]
     [InlineData("(-3)^2", 9)]
+    [InlineData("-2^2", -4)]
+    [InlineData("3*(-2^2)", -12)]
     [InlineData("(-(2))*3", -6)]
     [InlineData("((π))", Math.PI)]
     [InlineData(".5+98.", 98.5)]
@@ -72,6 +74,7 @@ namespace Velnera.Tests {
     [InlineData("50*10%", 5)]
     [InlineData("50/10%", 500)]
     [InlineData("5!", 120)]
+    [InlineData("100000!", double.PositiveInfinity)]
     public void Calc_AppliesPercentAndFactorial(string expr, double expected) {
       Assert.Equal(expected, new CExpression(expr).Calc());
     }
