@@ -49,27 +49,32 @@ namespace Velnera
             objReader = new StreamReader(objStream, encoding);
 
             Char[] read = new Char[256] ;
-            // Reads in 256-char chunks; Read returns 0 only at end of stream, which ends the loop.
-            // An empty body yields an empty string, not null.
-            int count = objReader.Read(read, 0, 256);
             string str = string.Empty;
             string str2;
-
-            while (count > 0)
+            try
             {
-                str2 = new String(read, 0, count);
-                str += str2;
-                count = objReader.Read(read, 0, 256);
+                // Reads in 256-char chunks; Read returns 0 only at end of stream, which ends the loop.
+                // An empty body yields an empty string, not null.
+                int count = objReader.Read(read, 0, 256);
+
+                while (count > 0)
+                {
+                    str2 = new String(read, 0, count);
+                    str += str2;
+                    count = objReader.Read(read, 0, 256);
+                }
             }
+            finally
+            {
+                // Releases the resources of the response.
+                objResponse.Close();
 
-            // Releases the resources of the response.
-            objResponse.Close();
+                // Closes the stream object.
+                objStream.Close();
 
-            // Closes the stream object.
-            objStream.Close();
-
-            // Releases the resources of the Stream.
-            objReader.Close();
+                // Releases the resources of the Stream.
+                objReader.Close();
+            }
             return str;
         }
 
@@ -102,6 +107,7 @@ namespace Velnera
 
                 if (afterDownload != null)
                     client.DownloadFileCompleted += (sender, e) => { afterDownload(filename, e); };
+                client.DownloadFileCompleted += (sender, e) => client.Dispose();
 
                 // Asynchronous: the method returns before the file is written.
                 client.DownloadFileAsync(new Uri(url), filename);
