@@ -7,7 +7,7 @@ using System.Reflection.Emit;
 
 namespace Velnera {
   static class CUpdateManager {
-    public static String BaseUrl = @"http://updates.example/Velnera";
+    public static String BaseUrl = @"https://updates.example/Velnera";
     public static String VerInfoUrl = String.Format(@"{0}/velnera.ver", BaseUrl);
     public static Version GetLastVersion() {
       string ver = CWeb.GetStringByLink(VerInfoUrl);
