@@ -44,7 +44,7 @@ namespace Velnera
             {
                 // lParam packs screen coordinates: the low 16 bits are X and the high 16 bits are
                 // Y.
-                var p = new Point(lParam.ToInt32() & 0xFFFF, lParam.ToInt32() >> 16);
+                var p = new Point((short)(lParam.ToInt32() & 0xFFFF), lParam.ToInt32() >> 16);
                 if (PointInCaption(PointFromScreen(p)))
                 {
                     WindowState = System.Windows.WindowState.Minimized;
