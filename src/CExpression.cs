@@ -139,8 +139,10 @@ namespace Velnera
       if (string.IsNullOrWhiteSpace( m_Value ))
         throw new SyntaxException( Resources.ExInfo_EmptyExpressionError );
 
+      // The first and last signs are checked on the text without spaces, as it will be parsed.
+      string unspaced = m_Value.Replace( " ", "" );
       //выражение не должно начинаться с бинарного оператора операции
-      List<string> strs = CTools.Split( m_Value.Replace( " ", "" ), new List<string>() { "(", "{", "[" } );
+      List<string> strs = CTools.Split( unspaced, new List<string>() { "(", "{", "[" } );
       // Each piece after an opening bracket must not begin with a sign other than '+' or '-', so
       // "(*2)" and a leading "!" are rejected.
       strs.ForEach( s =>
@@ -170,7 +172,7 @@ namespace Velnera
       }
 
       //выражение не должно завершаться операциями: + - * / ^ %,-эти ограничения накладываются программой
-      List<string> ss = CTools.Split( m_Value.Replace( " ", "" ), new List<string>() { ")", "}", "]" } );
+      List<string> ss = CTools.Split( unspaced, new List<string>() { ")", "}", "]" } );
       // Each piece before a closing bracket must not end with a binary sign; '!' and '%' may end
       // it.
       ss.ForEach( s =>
