@@ -78,53 +78,53 @@ namespace Velnera
     private void VerifyBrackets()
     {
       Stack<char> stack = new Stack<char>();
-      // IsEmpty is true once any character but a bracket or a space has followed the latest opening
-      // bracket; a closing bracket with nothing before it, as in "()" or "( )", is rejected.
-      bool IsEmpty = false;
+      // hasContent is true once any character but a bracket or a space has followed the latest
+      // opening bracket; a closing bracket with nothing before it, as in "()" or "( )", is rejected.
+      bool hasContent = false;
       for (int i = 0; i < m_Value.Length; i++)
       {
         switch (m_Value[i])
         {
           case '{':
             stack.Push( m_Value[i] );
-            IsEmpty = false;
+            hasContent = false;
             break;
           case '}':
             if (stack.Count == 0)
               throw new SyntaxException( Resources.ExInfo_CFBracketError, i );
             if (stack.Pop() != '{')
               throw new SyntaxException( Resources.ExInfo_CFBracketError, i );
-            if (!IsEmpty)
+            if (!hasContent)
               throw new SyntaxException( Resources.ExInfo_EmptyBracketError, i );
             break;
           case '[':
             stack.Push( m_Value[i] );
-            IsEmpty = false;
+            hasContent = false;
             break;
           case ']':
             if (stack.Count == 0)
               throw new SyntaxException( Resources.ExInfo_CPBracketError, i );
             if (stack.Pop() != '[')
               throw new SyntaxException( Resources.ExInfo_CPBracketError, i );
-            if (!IsEmpty)
+            if (!hasContent)
               throw new SyntaxException( Resources.ExInfo_EmptyBracketError, i );
             break;
           case '(':
             stack.Push( m_Value[i] );
-            IsEmpty = false;
+            hasContent = false;
             break;
           case ')':
             if (stack.Count == 0)
               throw new SyntaxException( Resources.ExInfo_CBracketError, i );
             if (stack.Pop() != '(')
               throw new SyntaxException( Resources.ExInfo_CBracketError, i );
-            if (!IsEmpty)
+            if (!hasContent)
               throw new SyntaxException( Resources.ExInfo_EmptyBracketError, i );
             break;
           case ' ':
             break;
           default:
-            IsEmpty = true;
+            hasContent = true;
             break;
         }
       }
@@ -154,7 +154,7 @@ namespace Velnera
 
 
       //проверка прохождения знаков операций подряд
-      char onesfarther = '\0';
+      char prevSign = '\0';
       for (int i = 0; i < m_Value.Length; i++)
       {
         char c = m_Value[ i ];
@@ -162,13 +162,13 @@ namespace Velnera
         {
           // Two signs in a row are allowed only if the first is '!' or '%' and the second is not;
           // so "5!+1" passes while "5+-1" and "5%!" are rejected.
-          if (onesfarther != '\0')
-            if (!UnarOperSign.Contains( onesfarther ) || UnarOperSign.Contains( c ))
+          if (prevSign != '\0')
+            if (!UnarOperSign.Contains( prevSign ) || UnarOperSign.Contains( c ))
               throw new SyntaxException( Resources.ExInfo_SignsOnSuccessionError, i );
-          onesfarther = c;
+          prevSign = c;
         }
         else if (c != ' ')
-          onesfarther = '\0';
+          prevSign = '\0';
       }
 
       //выражение не должно завершаться операциями: + - * / ^ %,-эти ограничения накладываются программой
@@ -338,10 +338,10 @@ namespace Velnera
 
       // Each rewrite restarts the scan from the start, because insertions and removals shift
       // indices; the loop ends only after a full pass makes no change.
-      bool noWork = true;
-      while (noWork)
+      bool changed = true;
+      while (changed)
       {
-        noWork = false;
+        changed = false;
         for (int i = 0; i < m_Operands.Count; i++)
         {
           //в случае числа
@@ -368,7 +368,7 @@ namespace Velnera
                 // Juxtaposition means multiplication: "2π", "2(3)" and "3sin(x)" get a '*'
                 // inserted at the number's depth.
                 m_Operands.Insert( i + 1, new Operand( "*", TypeOfOperand.Sign, m_Operands[ i ].BracketDepth ) );
-                noWork = true;
+                changed = true;
                 break;
               }
           }
@@ -385,7 +385,7 @@ namespace Velnera
               m_Operands.RemoveAt( i );
               if (i > 0)
                 m_Operands.RemoveAt( i - 1 );
-              noWork = true;
+              changed = true;
               break;
             }
             //запрет скобок, в которых нет ничего или операции
@@ -399,7 +399,7 @@ namespace Velnera
               if (m_Operands[ i + 1 ].Value == "+")
               {
                 m_Operands.RemoveAt( i + 1 );
-                noWork = true;
+                changed = true;
                 break;
               }
               //".., (-56.98)…" --> ".., (-56.98)…", замена на унарный операнд
@@ -416,7 +416,7 @@ namespace Velnera
                 }
                 else  //добавление операции вычитания перед операндом с операндом числа 0
                   m_Operands.Insert( i + 1, new Operand( "0", TypeOfOperand.Numer, m_Operands[ i + 1 ].BracketDepth ) );
-                noWork = true;
+                changed = true;
                 break;
               }
             }
@@ -425,7 +425,7 @@ namespace Velnera
             {
               m_Operands.RemoveAt( i + 2 );
               m_Operands.RemoveAt( i );
-              noWork = true;
+              changed = true;
               break;
             }
           }
@@ -439,7 +439,7 @@ namespace Velnera
              m_Operands[ i + 1 ].OperandType == TypeOfOperand.Func)
             {
               m_Operands.Insert( i + 1, new Operand( "*", TypeOfOperand.Sign, m_Operands[ i ].BracketDepth ) );
-              noWork = true;
+              changed = true;
               break;
             }
           }
