@@ -20,7 +20,7 @@ namespace Velnera
         private List<string> m_Expressions;
         private double m_MeinMenuHeight;
         private bool m_isFullScreenMode;
-        private int m_isSubMenuOpen;
+        private int m_OpenSubMenuCount;
 
         public MainWindow()
         {
@@ -79,9 +79,9 @@ namespace Velnera
             mainMenu.Items.OfType<MenuItem>().ToList().ForEach(mi =>
                                                                 {
                                                                     mi.SubmenuOpened +=
-                                                                        (_sender, _e) => m_isSubMenuOpen++;
+                                                                        (_sender, _e) => m_OpenSubMenuCount++;
                                                                     mi.SubmenuClosed +=
-                                                                        (_sender, _e) => m_isSubMenuOpen--;
+                                                                        (_sender, _e) => m_OpenSubMenuCount--;
                                                                 }
                                                               );
         }
@@ -643,7 +643,7 @@ namespace Velnera
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Вычислить значение
-            if (e.Key == Key.Return || e.Key == Key.Return || e.Key == Key.Execute || (e.Key == Key.OemPlus && Keyboard.Modifiers != ModifierKeys.Shift))
+            if (e.Key == Key.Return || e.Key == Key.Execute || (e.Key == Key.OemPlus && Keyboard.Modifiers != ModifierKeys.Shift))
             {
                 PerfomClick(btn_Eq);
                 e.Handled = true;
@@ -856,7 +856,7 @@ namespace Velnera
             {
                 ShowMainMenu();
             }
-            else if (position.Y > m_MeinMenuHeight && mainMenu.ActualHeight == m_MeinMenuHeight && m_isSubMenuOpen == 0) // при открытом SubMenu не прятать
+            else if (position.Y > m_MeinMenuHeight && mainMenu.ActualHeight == m_MeinMenuHeight && m_OpenSubMenuCount == 0) // при открытом SubMenu не прятать
             {
                 HideMainMenu();
             }
