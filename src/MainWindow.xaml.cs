@@ -18,7 +18,7 @@ namespace Velnera
         private Run m_LastContentRun;
         private Stack<ContentHistory> m_LastContentHistory;
         private List<string> m_Expressions;
-        private double m_MeinMenuHeight;
+        private double m_MainMenuHeight;
         private bool m_isFullScreenMode;
         private int m_OpenSubMenuCount;
 
@@ -207,7 +207,7 @@ namespace Velnera
             AddNewParagraph();
         }
 
-        private string GetLastExpession()
+        private string GetLastExpression()
         {
             // Line breaks and tabs are removed along with the outer whitespace before evaluation.
             return m_LastContentRun.Text.Trim().Replace("\r\n", "").Replace("\t", "");
@@ -215,7 +215,7 @@ namespace Velnera
 
         private void CalcResult()
         {
-            var expr = GetLastExpession();
+            var expr = GetLastExpression();
             if (!string.IsNullOrEmpty(expr))
             {
                 try
@@ -390,12 +390,12 @@ namespace Velnera
             return removedStr;
         }
 
-        private void PerfomBackspace()
+        private void PerformBackspace()
         {
             Cut(TextRemoveType.Backspace);
         }
 
-        private void PerfomDelete()
+        private void PerformDelete()
         {
             Cut(TextRemoveType.Delete);
         }
@@ -621,7 +621,7 @@ namespace Velnera
         }
 
         // Симулирует нажатие на кнопку
-        private void PerfomClick(Button btn)
+        private void PerformClick(Button btn)
         {
             // Raises the event sequence of a mouse press, click, release and leave on the button.
             // Only the Click event performs the input.
@@ -645,7 +645,7 @@ namespace Velnera
             // Вычислить значение
             if (e.Key == Key.Return || e.Key == Key.Execute || (e.Key == Key.OemPlus && Keyboard.Modifiers != ModifierKeys.Shift))
             {
-                PerfomClick(btn_Eq);
+                PerformClick(btn_Eq);
                 e.Handled = true;
             }
             // Цифры
@@ -655,43 +655,43 @@ namespace Velnera
                 {
                     case Key.D0:
                     case Key.NumPad0:
-                        PerfomClick(btn_0);
+                        PerformClick(btn_0);
                         break;
                     case Key.D1:
                     case Key.NumPad1:
-                        PerfomClick(btn_1);
+                        PerformClick(btn_1);
                         break;
                     case Key.D2:
                     case Key.NumPad2:
-                        PerfomClick(btn_2);
+                        PerformClick(btn_2);
                         break;
                     case Key.D3:
                     case Key.NumPad3:
-                        PerfomClick(btn_3);
+                        PerformClick(btn_3);
                         break;
                     case Key.D4:
                     case Key.NumPad4:
-                        PerfomClick(btn_4);
+                        PerformClick(btn_4);
                         break;
                     case Key.D5:
                     case Key.NumPad5:
-                        PerfomClick(btn_5);
+                        PerformClick(btn_5);
                         break;
                     case Key.D6:
                     case Key.NumPad6:
-                        PerfomClick(btn_6);
+                        PerformClick(btn_6);
                         break;
                     case Key.D7:
                     case Key.NumPad7:
-                        PerfomClick(btn_7);
+                        PerformClick(btn_7);
                         break;
                     case Key.D8:
                     case Key.NumPad8:
-                        PerfomClick(btn_8);
+                        PerformClick(btn_8);
                         break;
                     case Key.D9:
                     case Key.NumPad9:
-                        PerfomClick(btn_9);
+                        PerformClick(btn_9);
                         break;
                 }
                 
@@ -700,53 +700,53 @@ namespace Velnera
             // Точка
             else if (e.Key == Key.Decimal || e.Key == Key.OemComma || e.Key == Key.OemPeriod)
             {
-                PerfomClick(btn_Punkt);
+                PerformClick(btn_Punkt);
                 e.Handled = true;
             }
             // Операции
             else if (e.Key == Key.OemPlus || e.Key == Key.Add)
             {
-                PerfomClick(btn_Plus);
+                PerformClick(btn_Plus);
                 e.Handled = true;
             }
             else if (e.Key == Key.OemMinus || e.Key == Key.Subtract)
             {
-                PerfomClick(btn_Minus);
+                PerformClick(btn_Minus);
                 e.Handled = true;
             }
             else if ((e.Key == Key.D8 && Keyboard.Modifiers == ModifierKeys.Shift) || e.Key == Key.Multiply)
             {
-                PerfomClick(btn_Mult);
+                PerformClick(btn_Mult);
                 e.Handled = true;
             }
             else if (e.Key == Key.Divide)
             {
-                PerfomClick(btn_Div);
+                PerformClick(btn_Div);
                 e.Handled = true;
             }
             else if (e.Key == Key.Oem4)
             {
-                PerfomClick(btn_OpenBracket);
+                PerformClick(btn_OpenBracket);
                 e.Handled = true;
             }
             else if (e.Key == Key.Oem6)
             {
-                PerfomClick(btn_CloseBracket);
+                PerformClick(btn_CloseBracket);
                 e.Handled = true;
             }
             else if (e.Key == Key.D1 && Keyboard.Modifiers == ModifierKeys.Shift)
             {
-                PerfomClick(btn_Fact);
+                PerformClick(btn_Fact);
                 e.Handled = true;
             }
             else if (e.Key == Key.D5 && Keyboard.Modifiers == ModifierKeys.Shift)
             {
-                PerfomClick(btn_Procent);
+                PerformClick(btn_Procent);
                 e.Handled = true;
             }
             else if (e.Key == Key.D6 && Keyboard.Modifiers == ModifierKeys.Shift)
             {
-                PerfomClick(btn_Pow);
+                PerformClick(btn_Pow);
                 e.Handled = true;
             }
             // Печать
@@ -758,18 +758,18 @@ namespace Velnera
             // UNDO
             else if (e.Key == Key.Z && Keyboard.Modifiers == ModifierKeys.Control)
             {
-                PerfomClick(btn_Undo);
+                PerformClick(btn_Undo);
                 e.Handled = true;
             }
             // Del + Back
             else if (e.Key == Key.Back)
             {
-                PerfomBackspace();
+                PerformBackspace();
                 e.Handled = true;
             }
             else if (e.Key == Key.Delete)
             {
-                PerfomDelete();
+                PerformDelete();
                 e.Handled = true;
             }
             // Клавиша ESC. Очистить текущее выражение
@@ -795,15 +795,15 @@ namespace Velnera
             // FullScreen
             else if (e.Key == Key.F11)
             {
-                ChangeFullSreenMode();
+                ChangeFullScreenMode();
                 e.Handled = true;
             }
             else if (e.Key == Key.F1 && Keyboard.Modifiers == ModifierKeys.Control)
             {
                 if (this.WindowState != System.Windows.WindowState.Maximized)
                 {
-                    WAbout waWinodw = new WAbout();
-                    waWinodw.ShowDialog();
+                    WAbout waWindow = new WAbout();
+                    waWindow.ShowDialog();
                 }
                 e.Handled = false;
             }
@@ -841,7 +841,7 @@ namespace Velnera
         {
             DoubleAnimation ani = new DoubleAnimation();
             ani.From = 0;
-            ani.To = m_MeinMenuHeight;
+            ani.To = m_MainMenuHeight;
             ani.Duration = TimeSpan.FromSeconds(0.05);
             ani.Completed += (sender, e) => { };
             mainMenu.BeginAnimation(Menu.HeightProperty, ani);            
@@ -850,19 +850,19 @@ namespace Velnera
         private void MainWindow_MouseMove(object sender, MouseEventArgs e)
         {
             Point position = e.GetPosition(this);
-            // The exact comparisons with 0 and m_MeinMenuHeight mean neither branch fires while an
+            // The exact comparisons with 0 and m_MainMenuHeight mean neither branch fires while an
             // animation is in progress. The menu is not hidden while any submenu is open.
-            if (position.Y <= m_MeinMenuHeight && mainMenu.ActualHeight == 0)
+            if (position.Y <= m_MainMenuHeight && mainMenu.ActualHeight == 0)
             {
                 ShowMainMenu();
             }
-            else if (position.Y > m_MeinMenuHeight && mainMenu.ActualHeight == m_MeinMenuHeight && m_OpenSubMenuCount == 0) // при открытом SubMenu не прятать
+            else if (position.Y > m_MainMenuHeight && mainMenu.ActualHeight == m_MainMenuHeight && m_OpenSubMenuCount == 0) // при открытом SubMenu не прятать
             {
                 HideMainMenu();
             }
         }
 
-        private void ChangeFullSreenMode()
+        private void ChangeFullScreenMode()
         {
             if (m_isFullScreenMode)
             {
@@ -877,7 +877,7 @@ namespace Velnera
             {
                 // The height must be captured before the menu is hidden. Once hidden, ActualHeight
                 // is 0, and ShowMainMenu and MainWindow_MouseMove need the full height.
-                m_MeinMenuHeight = mainMenu.ActualHeight;
+                m_MainMenuHeight = mainMenu.ActualHeight;
                 CAPI.SetFullScreenMode(this);
                 HideMainMenu();
 
@@ -913,7 +913,7 @@ namespace Velnera
 
         private void MenuItem_FullScreen_Click(object sender, RoutedEventArgs e)
         {
-            ChangeFullSreenMode();
+            ChangeFullScreenMode();
         }
 
         private void MenuItem_Clear_Click(object sender, RoutedEventArgs e)
