@@ -750,7 +750,7 @@ namespace Velnera
     {
       string info = base.Message;
       if (Index.HasValue)
-        info = string.Format( "{0}(index:{1})", info, ((int)Index).ToString() );
+        info = string.Format( "{0}(index:{1})", info, Index.Value );
       return info;
     }
   }

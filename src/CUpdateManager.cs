@@ -38,8 +38,7 @@ namespace Velnera {
     public static void GetFileByVersion(Version version = null, Action<String, AsyncCompletedEventArgs> afterDownload = null) {
       if (version == null) version = CUpdateManager.GetLastVersion();
       if (version != null) {
-        Action<String, AsyncCompletedEventArgs> aDl = afterDownload;
-        CWeb.GetFileByLink(GetFileUrlByVersion(version), null, aDl);
+        CWeb.GetFileByLink(GetFileUrlByVersion(version), null, afterDownload);
       }
     }
     public static void OpenFileByVersionInBrowser(Version version = null) {

@@ -50,7 +50,6 @@ namespace Velnera
 
             Char[] read = new Char[256] ;
             string str = string.Empty;
-            string str2;
             try
             {
                 // Reads in 256-char chunks; Read returns 0 only at end of stream, which ends the loop.
@@ -59,8 +58,7 @@ namespace Velnera
 
                 while (count > 0)
                 {
-                    str2 = new String(read, 0, count);
-                    str += str2;
+                    str += new String(read, 0, count);
                     count = objReader.Read(read, 0, 256);
                 }
             }
