@@ -650,8 +650,7 @@ namespace Velnera
                   // Factorial accepts only whole values; 5! gives 120, while 2.5! raises
                   // MathException. The product is 1 for any value up to 1, so 0! and negative
                   // inputs both give 1; it stops once it reaches infinity, from 171! up.
-                  int? val = val1.IsInt();
-                  if (val != null)
+                  if (val1.IsInt() != null)
                   {
                     res = 1;
                     for (double x = 2; x <= val1 && !Double.IsInfinity( res ); x++)
